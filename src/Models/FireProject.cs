@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace BelvoTec.Studio.Models;
 
 public sealed class FireProject
