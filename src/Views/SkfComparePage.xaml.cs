@@ -34,7 +34,11 @@ public partial class SkfComparePage : Page
     private readonly SessionState _sessionState;
     private ICollectionView? _view;
     private SkfComparisonResult? _result;
-    private bool _isRestoringSession;
+    /// <summary>
+    /// Starts true: the category filter's initial selection fires Filter_Changed inside
+    /// InitializeComponent, before the session state is assigned.
+    /// </summary>
+    private bool _isRestoringSession = true;
     private string _baselinePath = string.Empty;
     private string _comparedPath = string.Empty;
 
@@ -440,7 +444,7 @@ public partial class SkfComparePage : Page
         }
     }
 
-    private static string? SelectSkfFile(string title, string currentPath)
+    internal static string? SelectSkfFile(string title, string currentPath)
     {
         var dialog = new OpenFileDialog
         {
