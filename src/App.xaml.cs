@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace BelvoTec.Studio;
+
+public partial class App : Application
+{
+}
