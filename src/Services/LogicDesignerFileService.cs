@@ -80,8 +80,9 @@ public sealed class LogicDesignerFileService
         document.SchemaVersion = 2;
         document.ModifiedUtc = DateTime.UtcNow;
         document.FilePath = target;
-        // A bare file name has no directory part, so it falls back to the current directory.
-        Directory.CreateDirectory(Path.GetDirectoryName(target) ?? ".");
+        // A bare file name has an empty directory part, so it falls back to the current directory.
+        var directory = Path.GetDirectoryName(target);
+        Directory.CreateDirectory(string.IsNullOrEmpty(directory) ? "." : directory);
         File.WriteAllText(target, JsonSerializer.Serialize(document, JsonOptions));
     }
 

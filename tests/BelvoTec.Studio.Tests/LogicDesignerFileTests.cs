@@ -28,6 +28,24 @@ public class LogicDesignerFileTests
     }
 
     [Fact]
+    public void Save_ToABareFileName_WritesInTheCurrentDirectory()
+    {
+        Directory.CreateDirectory(_folder);
+        var previous = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = _folder;
+        try
+        {
+            _service.CreateNew("Bare", "bare.json");
+        }
+        finally
+        {
+            Environment.CurrentDirectory = previous;
+        }
+
+        Assert.Equal("Bare", _service.Open(Path.Combine(_folder, "bare.json")).Title);
+    }
+
+    [Fact]
     public void ExportToExcel_WritesCompanyKeySymbolsAndNotes()
     {
         SettingsService.Current.CompanyName = "Acme Fire Ltd";
