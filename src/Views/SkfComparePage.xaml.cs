@@ -59,9 +59,11 @@ public partial class SkfComparePage : Page
         InitializeComponent();
         _baselineProject = baselineProject;
         _sessionState = GetProjectState(baselineProject.ProjectId);
-        InitializePage();
+        // The baseline is overridden before the page is restored, so a stored result for another
+        // baseline is dropped.
         _baselinePath = baselineProject.SourceFilePath;
         _sessionState.BaselinePath = _baselinePath;
+        InitializePage();
         BaselineHeader.BrowseText = "Project SKF";
         BaselineHeader.IsEnabled = false;
         UpdateHeaders();
