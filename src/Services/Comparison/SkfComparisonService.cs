@@ -1,4 +1,6 @@
+using System.Collections.ObjectModel;
 using System.IO;
+using BelvoTec.Studio.Controls.Comparison;
 using BelvoTec.Studio.Models;
 using BelvoTec.Studio.Models.Comparison;
 
@@ -83,7 +85,7 @@ public sealed class SkfComparisonService
             ComparedPath = comparedPath,
             BaselineModified = File.Exists(baselinePath) ? File.GetLastWriteTime(baselinePath) : null,
             ComparedModified = File.Exists(comparedPath) ? File.GetLastWriteTime(comparedPath) : null,
-            Items = new System.Collections.ObjectModel.ObservableCollection<SkfComparisonItem>(items
+            Items = new ObservableCollection<SkfComparisonItem>(items
                 .OrderBy(item => item.Category)
                 .ThenBy(item => item.Path)
                 .ThenBy(item => item.FieldName))
@@ -149,7 +151,7 @@ public sealed class SkfComparisonService
                     Path = path,
                     NewValue = DeviceSummary(newPoint),
                     NewDetail = newPoint.Location,
-                    Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Added
+                    Status = DiffChangeKind.Added
                 });
                 continue;
             }
@@ -163,7 +165,7 @@ public sealed class SkfComparisonService
                     Path = path,
                     OldValue = DeviceSummary(oldPoint),
                     OldDetail = oldPoint.Location,
-                    Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Removed
+                    Status = DiffChangeKind.Removed
                 });
                 continue;
             }
@@ -204,7 +206,7 @@ public sealed class SkfComparisonService
             NewValue = DeviceSummary(newPoint),
             OldDetail = oldPoint.Location,
             NewDetail = newPoint.Location,
-            Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Modified,
+            Status = DiffChangeKind.Modified,
             Changes = changes
         });
     }
@@ -233,7 +235,7 @@ public sealed class SkfComparisonService
                     FieldName = "Zone",
                     Path = path,
                     NewValue = newZone.ZoneText,
-                    Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Added
+                    Status = DiffChangeKind.Added
                 });
                 continue;
             }
@@ -246,7 +248,7 @@ public sealed class SkfComparisonService
                     FieldName = "Zone",
                     Path = path,
                     OldValue = oldZone.ZoneText,
-                    Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Removed
+                    Status = DiffChangeKind.Removed
                 });
                 continue;
             }
@@ -282,7 +284,7 @@ public sealed class SkfComparisonService
                     Path = path,
                     NewValue = newGroup.DisplayName,
                     NewDetail = $"{newGroup.LineCount} lines",
-                    Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Added
+                    Status = DiffChangeKind.Added
                 });
                 continue;
             }
@@ -296,7 +298,7 @@ public sealed class SkfComparisonService
                     Path = path,
                     OldValue = oldGroup.DisplayName,
                     OldDetail = $"{oldGroup.LineCount} lines",
-                    Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Removed
+                    Status = DiffChangeKind.Removed
                 });
                 continue;
             }
@@ -334,7 +336,7 @@ public sealed class SkfComparisonService
                     Path = path,
                     NewValue = newLine.TargetReference,
                     NewDetail = newLine.Description,
-                    Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Added
+                    Status = DiffChangeKind.Added
                 });
                 continue;
             }
@@ -348,7 +350,7 @@ public sealed class SkfComparisonService
                     Path = path,
                     OldValue = oldLine.TargetReference,
                     OldDetail = oldLine.Description,
-                    Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Removed
+                    Status = DiffChangeKind.Removed
                 });
                 continue;
             }
@@ -384,7 +386,7 @@ public sealed class SkfComparisonService
             Path = path,
             OldValue = oldValue,
             NewValue = newValue,
-            Status = BelvoTec.Studio.Controls.Comparison.DiffChangeKind.Modified
+            Status = DiffChangeKind.Modified
         });
     }
 
