@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Input;
 using BelvoTec.Studio.Controls.Comparison;
 using BelvoTec.Studio.Models;
 using BelvoTec.Studio.Models.Comparison;
@@ -86,7 +88,7 @@ public partial class SkfComparePage : Page
             _result = IsResultForCurrentPaths(_sessionState.Result) ? _sessionState.Result : null;
             // With no result, an empty collection still gives a view with the filter attached, and
             // the empty text shows.
-            var items = _result?.Items ?? new System.Collections.ObjectModel.ObservableCollection<SkfComparisonItem>();
+            var items = _result?.Items ?? new ObservableCollection<SkfComparisonItem>();
             _view = CollectionViewSource.GetDefaultView(items);
             _view.Filter = FilterItem;
             DiffItems.ItemsSource = _view;
@@ -155,7 +157,7 @@ public partial class SkfComparePage : Page
     {
         _result = null;
         _sessionState.Result = null;
-        _view = CollectionViewSource.GetDefaultView(new System.Collections.ObjectModel.ObservableCollection<SkfComparisonItem>());
+        _view = CollectionViewSource.GetDefaultView(new ObservableCollection<SkfComparisonItem>());
         _view.Filter = FilterItem;
         DiffItems.ItemsSource = _view;
         // Tells a missing file apart from a changed selection that only needs Compare again.
@@ -364,7 +366,7 @@ public partial class SkfComparePage : Page
     }
 
     private void CloseDetails_Click(object sender, RoutedEventArgs e) => CloseDetails();
-    private void DetailsBackdrop_Click(object sender, System.Windows.Input.MouseButtonEventArgs e) => CloseDetails();
+    private void DetailsBackdrop_Click(object sender, MouseButtonEventArgs e) => CloseDetails();
 
     private void CloseDetails()
     {

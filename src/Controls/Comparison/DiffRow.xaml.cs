@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace BelvoTec.Studio.Controls.Comparison;
 
@@ -130,7 +131,7 @@ public partial class DiffRow : UserControl
         // Unchanged rows get plain white instead of the Unchanged surface from DiffVisuals, so
         // only real changes are tinted.
         RowBorder.Background = Status == DiffChangeKind.Unchanged
-            ? System.Windows.Media.Brushes.White
+            ? Brushes.White
             : DiffVisuals.For(Status).Surface;
     }
 
