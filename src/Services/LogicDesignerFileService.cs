@@ -35,7 +35,7 @@ public sealed class LogicDesignerFileService
             ?? throw new InvalidDataException("The logic designer document is empty or invalid.");
         // The file-type marker is compared ordinally and case-sensitively, so any variation in
         // casing is rejected.
-        if (!string.Equals(document.FileType, "BelvoTecStudio.LogicDesigner", StringComparison.Ordinal))
+        if (!string.Equals(document.FileType, LogicDesignerDocument.CurrentFileType, StringComparison.Ordinal))
         {
             throw new InvalidDataException("The selected file is not a BelvoTec Logic Designer document.");
         }
@@ -74,10 +74,8 @@ public sealed class LogicDesignerFileService
         // Migration runs before the version is stamped, so an older in-memory document is upgraded
         // rather than merely relabelled as schema 2.
         LogicDesignerDocumentMigrator.MigrateToCurrent(document, document.SchemaVersion);
-        document.FileType = "BelvoTecStudio.LogicDesigner";
-        // Keep this value in step with the version the migrator produces, or reopened files will
-        // be migrated again.
-        document.SchemaVersion = 2;
+        document.FileType = LogicDesignerDocument.CurrentFileType;
+        document.SchemaVersion = LogicDesignerDocument.CurrentSchemaVersion;
         document.ModifiedUtc = DateTime.UtcNow;
         document.FilePath = target;
         // A bare file name has an empty directory part, so it falls back to the current directory.
