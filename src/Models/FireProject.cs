@@ -53,4 +53,3 @@ public sealed class FireProject
     public List<MxProZoneSummary> Zones { get; set; } = [];
     public List<MxProOutputGroup> OutputGroups { get; set; } = [];
 }
-public sealed record LogicActionDefinition(string Code, string Symbol, string Name, string Description, string BackgroundHex, string ForegroundHex);

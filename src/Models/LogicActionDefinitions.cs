@@ -1,5 +1,7 @@
 namespace BelvoTec.Studio.Models;
 
+public sealed record LogicActionDefinition(string Code, string Symbol, string Name, string Description, string BackgroundHex, string ForegroundHex);
+
 /// <summary>
 /// Neutral, design-control vocabulary for cause-and-effect actions.
 /// </summary>
